@@ -32,7 +32,7 @@ namespace SynergyControls
           DependencyProperty.Register("BeatsPerMeasure",
           typeof(int),
           typeof(RhythmSettingsControl),
-          new PropertyMetadata(BeatsPerMeasureChanged));
+          new PropertyMetadata(4, BeatsPerMeasureChanged));
 
         /// <summary>
         /// WPF calls this only when the effective value really changes, so picking the same item
@@ -60,7 +60,7 @@ namespace SynergyControls
           DependencyProperty.Register("EqualsOneBeat",
           typeof(int),
           typeof(RhythmSettingsControl),
-          new PropertyMetadata(EqualsOneBeatChanged));
+          new PropertyMetadata(4, EqualsOneBeatChanged));
 
         static void EqualsOneBeatChanged(DependencyObject dependency, DependencyPropertyChangedEventArgs args)
         {
