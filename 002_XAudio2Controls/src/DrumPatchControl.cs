@@ -93,7 +93,7 @@ namespace XAudio2Controls
         {
             if (ListBoxPatches.ItemsSource == null) ListBoxPatches.ItemsSource = Patches;
             ListBoxPatches.ItemStringFormat = ToString();
-            XA2TabPanelBase newPatch = new DrumPatchTabPanel();
+            XA2TabPanelBase newPatch = new WavePatchTabPanel();
             newPatch.PropertyChanged += newDrumPatch_PropertyChanged;
             newPatch.SelectedTabChanged += newDrumPatch_SelectedTabChanged;
             Patches.Add(newPatch);

@@ -161,6 +161,9 @@ namespace XAudio2Controls
             // The subscription is on a static event and is never removed here, so the sequencer
             // keeps every constructed panel reachable.
             XA2Sequencer.TotalBarsIncreasedEvent += XA2Sequencer_TotalBarsChangedEvent;
+            SoundEngine = XA2IOFront.CreateAHost();
+            PrimarySubmixer = SubMixer;
+            FxChain = new System.Collections.ObjectModel.Collection<EffectDescriptor>();
         }
 
         private void XA2Sequencer_TotalBarsChangedEvent(object sender, RoutedEventArgs e)

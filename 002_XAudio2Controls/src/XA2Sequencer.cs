@@ -106,7 +106,7 @@ namespace XAudio2Controls
         /// The bar handlers add or remove one Bar per change, so TotalBars should move by one at a
         /// time, as the buttons do. On an increase, only the first visible patch's pattern panel is
         /// refreshed, and the loop then stops. On a decrease, every patch drops a bar. Every
-        /// registered client must be a DrumPatchTabPanel.
+        /// registered client must be a WavePatchTabPanel.
         /// </summary>
         internal virtual void TotalBarsChanged(int newvalue, int oldvalue)
         {
@@ -118,7 +118,7 @@ namespace XAudio2Controls
                 }
                 foreach(XA2TabPanelBase x in ClientControls)
                 {
-                    DrumPatchTabPanel d = (DrumPatchTabPanel)x;
+                    WavePatchTabPanel d = (WavePatchTabPanel)x;
                     if (d.IsVisible)
                     {
                         if (d.TabPatternPanel != null)
@@ -136,7 +136,7 @@ namespace XAudio2Controls
                 }
                 foreach (XA2TabPanelBase x in ClientControls)
                 {
-                    DrumPatchTabPanel d = (DrumPatchTabPanel)x;
+                    WavePatchTabPanel d = (WavePatchTabPanel)x;
                     if (d.TabPatternPanel != null)
                         d.TabPatternPanelRemoveBar();
                 }

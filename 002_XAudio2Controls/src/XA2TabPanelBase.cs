@@ -834,7 +834,7 @@ namespace XAudio2Controls
             PatchBitsPerSample = DrumPatchLoader.LastLoadedPatchInfo.PatchBitsPerSample;
             // Each value comes from the same static last-loaded info. Calling this for one panel
             // after another panel has loaded would show the other panel's patch.
-            PatchBlockAlign = DrumPatchLoader.LastLoadedPatchInfo.PatchBitsPerSample;
+            PatchBlockAlign = DrumPatchLoader.LastLoadedPatchInfo.PatchBlockAlign;
             PatchChannels = DrumPatchLoader.LastLoadedPatchInfo.PatchChannels;
             PatchWaveFormatEncoding = DrumPatchLoader.LastLoadedPatchInfo.PatchWaveFormatEncoding;
             PatchExtraSize = DrumPatchLoader.LastLoadedPatchInfo.PatchExtraBytes;
@@ -1216,6 +1216,12 @@ namespace XAudio2Controls
 
         private List<FrameworkElement> RetrievedTemplateChildren = new List<FrameworkElement>();
 
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            GetTemplateChildren();
+        }
+
 
         /// <summary>
         /// Creates <see cref="Bars"/> and <see cref="Tabs"/> when missing and configures
@@ -1522,19 +1528,19 @@ namespace XAudio2Controls
                         case "Tremolo":
                             panel = new TremoloPanel(PrimarySubmixer, FxChain);
                             break;
-                        case "DelayVibrato":
+                        case "Delay_Vibrato":
                             panel = new DelayVibratoPanel(PrimarySubmixer, FxChain);
                             break;
                         case "Limiter":
                             panel = new LimiterPanel(PrimarySubmixer, FxChain);
                             break;
-                        case "RingModulation":
+                        case "Ring_Modulation":
                             panel = new RingModulationPanel(PrimarySubmixer, FxChain);
                             break;
                         case "Schroeder":
                             panel = new SchroederPanel(PrimarySubmixer, FxChain);
                             break;
-                        case "ShelvingPeakFilter":
+                        case "Shelving_Peak_Filter":
                             panel = new ShelvingPeakFilterPanel(PrimarySubmixer, FxChain);
                             break;
                         default:
