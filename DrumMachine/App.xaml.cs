@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DrumMachine
+{
+    public partial class App : Application
+    {
+    }
+}
