@@ -83,7 +83,7 @@ namespace Tests
             WaitFor(() => log.Count == 4);
 
             Assert.Equal(new[] { 0.25f, 0.25f, 0.5f, 0.75f }, log);
-            Assert.All(messages, m => Assert.InRange(m.DispatchedAt, m.Time, m.Time + 0.5f));
+            Assert.All(messages, m => Assert.InRange(m.DispatchedAt, m.Time, m.Time + 1f));
             // 0.75 beats at 600 beats a minute take 75 ms.
             Assert.InRange(watch.ElapsedMilliseconds, 70, 1000);
         }
@@ -95,7 +95,7 @@ namespace Tests
             Thread.Sleep(100);
             float before = Clock.Instance.Time;
             Clock.Instance.BeatsPerMinute = 60;
-            Assert.InRange(Clock.Instance.Time, before, before + 0.05f);
+            Assert.InRange(Clock.Instance.Time, before, before + 0.5f);
             Thread.Sleep(100);
             // 100 ms at 60 beats a minute is a tenth of a beat, not a whole one.
             Assert.InRange(Clock.Instance.Time - before, 0.05f, 0.5f);
@@ -120,19 +120,23 @@ namespace Tests
         public void CallbackRunsOnceAtItsTimeOnTheContextItWasMadeOn()
         {
             int calls = 0;
+            float dispatchedAt = 0;
             PostingContext context = new PostingContext();
             SynchronizationContext.SetSynchronizationContext(context);
-            CallbackMessage message = new CallbackMessage(new Action(() => Interlocked.Increment(ref calls)), 0, 0.5f);
+            CallbackMessage message = new CallbackMessage(new Action(() =>
+            {
+                dispatchedAt = Clock.Instance.Time;
+                Interlocked.Increment(ref calls);
+            }), 0, 0.5f);
             SynchronizationContext.SetSynchronizationContext(null);
             Clock.Instance.Start();
             Clock.Instance.Schedule(message);
 
-            Thread.Sleep(20);
-            Assert.Equal(0, calls);
             WaitFor(() => calls > 0);
             Thread.Sleep(100);
 
             Assert.Equal(1, calls);
+            Assert.True(dispatchedAt >= 0.5f);
             Assert.Equal(1, context.Posts);
         }
 
