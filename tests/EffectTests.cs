@@ -3,6 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using SharpDX.Multimedia;
 using SharpDX.XAPO;
+using SharpDX.XAudio2;
 using XAudio2Controls;
 using Xunit;
 
@@ -155,6 +156,14 @@ namespace Tests
                 Assert.NotEqual(input, Run(effect, 8000, true, input));
                 Assert.Equal(input, Run(effect, 8000, false, input));
             }
+        }
+
+        [Fact]
+        public void AnEffectGoesOnAVoiceChainLockedWithTheVoiceFormat()
+        {
+            ChorusEffect chorus = new ChorusEffect();
+            new SubmixVoice(new XAudio2(), 2, 48000).SetEffectChain(new EffectDescriptor(chorus));
+            Assert.Equal(48000, chorus.InputFormatLocked.SampleRate);
         }
 
         [Fact]

@@ -17,17 +17,17 @@ namespace XAudio2Controls
         protected AudioProcessorBase()
         {
             // The class id comes from the open generic type, so every closed AudioProcessorBase<T>
-            // registers with the same Clsid. The minimum and maximum buffer counts are both 100,
-            // which fixes the count at exactly 100.
+            // registers with the same Clsid. The minimum and maximum buffer counts are both 1,
+            // the one input and one output buffer that XAudio2 hands an effect.
             RegistrationProperties = new RegistrationProperties
             {
                 Clsid = Utilities.GetGuidFromType(typeof(AudioProcessorBase<>)),
                 CopyrightInfo = "Copyright",
                 FriendlyName = this.ToString(),
-                MaxInputBufferCount = 100,
-                MaxOutputBufferCount = 100,
-                MinInputBufferCount = 100,
-                MinOutputBufferCount = 100,
+                MaxInputBufferCount = 1,
+                MaxOutputBufferCount = 1,
+                MinInputBufferCount = 1,
+                MinOutputBufferCount = 1,
                 Flags = PropertyFlags.Default
             };
         }

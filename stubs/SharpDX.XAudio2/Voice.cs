@@ -24,7 +24,8 @@ namespace SharpDX.XAudio2
 
         /// <summary>
         /// Locks each effect for processing with this voice's format (32-bit float, one 10 ms
-        /// quantum); null clears the chain.
+        /// quantum); null clears the chain. Like XAudio2, refuses an effect that does not take
+        /// exactly one input and one output buffer.
         /// </summary>
         public void SetEffectChain(params EffectDescriptor[] effects)
         {
@@ -39,6 +40,12 @@ namespace SharpDX.XAudio2
             };
             foreach (EffectDescriptor effect in effects)
             {
+                RegistrationProperties registration = effect.Effect.RegistrationProperties;
+                if (registration.MinInputBufferCount != 1 || registration.MaxInputBufferCount != 1 ||
+                    registration.MinOutputBufferCount != 1 || registration.MaxOutputBufferCount != 1)
+                {
+                    throw new ArgumentException("An effect takes exactly one input and one output buffer.");
+                }
                 effect.Effect.LockForProcess(format, format);
             }
         }

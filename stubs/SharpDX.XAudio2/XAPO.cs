@@ -1,5 +1,6 @@
 // Stand-in for the XAudio2 engine's audio processor (XAPO) API, which cannot be had here. The
-// engine stand-in only locks effects; their Process runs when a caller such as a test calls it.
+// engine stand-in only checks and locks effects; their Process runs when a caller such as a
+// test calls it.
 using System;
 using SharpDX.Multimedia;
 
@@ -7,6 +8,8 @@ namespace SharpDX.XAPO
 {
     public interface AudioProcessor : IDisposable
     {
+        RegistrationProperties RegistrationProperties { get; }
+
         void LockForProcess(LockParameters[] inputLockedParameters, LockParameters[] outputLockedParameters);
 
         void Process(BufferParameters[] inputProcessParameters, BufferParameters[] outputProcessParameters, bool isEnabled);
@@ -17,7 +20,7 @@ namespace SharpDX.XAPO
     /// </summary>
     public abstract class AudioProcessorBase<T> : AudioProcessor where T : struct
     {
-        protected RegistrationProperties RegistrationProperties { get; set; }
+        public RegistrationProperties RegistrationProperties { get; protected set; }
 
         /// <summary>
         /// The input format given to the last <see cref="LockForProcess"/>.
