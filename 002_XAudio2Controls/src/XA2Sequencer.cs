@@ -379,12 +379,15 @@ namespace XAudio2Controls
         }
 
         /// <summary>
-        /// Removes the last display bar, if there is one.
+        /// Removes the last display bar, if there is one. When the current bar goes with it, the
+        /// first bar becomes current, as playback wraps past the last bar.
         /// </summary>
         private static void XA2Sequencer_TotalBarsDecreasedEvent(object sender, RoutedEventArgs e)
         {
             if (instance.BarRepresenters.Count > 0)
                 instance.BarRepresenters.Remove(instance.BarRepresenters[instance.BarRepresenters.Count - 1]);
+            if (CurrentBarIndex >= instance.BarRepresenters.Count)
+                CurrentBarIndex = 0;
         }
 
         private static void XA2Sequencer_TotalBarsIncreasedEvent(object sender, RoutedEventArgs e)
