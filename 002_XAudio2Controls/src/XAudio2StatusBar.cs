@@ -11,7 +11,7 @@ using System.Windows.Threading;
 namespace XAudio2Controls
 {
    /// <summary>
-   /// A WPF Control that polls the static XAudio2 engine once a second and shows the chosen
+   /// A WPF Control that polls its XAudio2 engine once a second and shows the chosen
    /// PerformanceData figures as status bar items. A "DisplayedStats" menu switches each figure on
    /// or off.
    /// </summary>
@@ -23,7 +23,7 @@ namespace XAudio2Controls
     {
         public delegate void CheckBoxdelegate();
         DispatcherTimer _timer;
-        internal static XAudio2 engine;
+        internal XAudio2 engine;
         private StatusBar xAudio2StatusBar;
         private StatusBarItem statusBarPanel1;
         private Menu statusselect;
@@ -32,37 +32,36 @@ namespace XAudio2Controls
         #region PerformanceDataProperties
         private StatusBarItem p_ActiveSourceVoiceCount;
         /// <summary>
-        /// The setter ignores the assigned value and reads the figure again from the engine, so any
-        /// assignment stores the engine's current figure and always raises PropertyChanged. The
-        /// other thirteen properties follow the same pattern.
+        /// The setter stores the assigned figure and always raises PropertyChanged. The other
+        /// thirteen properties follow the same pattern.
         /// </summary>
-        public int ActiveSourceVoiceCount { get { return activesourcevoicecount; } set { activesourcevoicecount = (int)engine.PerformanceData.ActiveSourceVoiceCount; NotifyPropertyChanged("ActiveSourceVoiceCount"); } } 
+        public int ActiveSourceVoiceCount { get { return activesourcevoicecount; } set { activesourcevoicecount = value; NotifyPropertyChanged("ActiveSourceVoiceCount"); } } 
         private StatusBarItem p_MemoryUsageInBytes;
-        public int MemoryUsageInBytes { get { return memoryusageinbytes; } set { memoryusageinbytes = (int)engine.PerformanceData.MemoryUsageInBytes; NotifyPropertyChanged("MemoryUsageInBytes"); } } 
+        public int MemoryUsageInBytes { get { return memoryusageinbytes; } set { memoryusageinbytes = value; NotifyPropertyChanged("MemoryUsageInBytes"); } } 
         private StatusBarItem p_CurrentLatencyInSamples;
-        public int CurrentLatencyInSamples { get { return currentlatencyinsamples; } set { currentlatencyinsamples = (int)engine.PerformanceData.CurrentLatencyInSamples; NotifyPropertyChanged("CurrentLatencyInSamples"); } } 
+        public int CurrentLatencyInSamples { get { return currentlatencyinsamples; } set { currentlatencyinsamples = value; NotifyPropertyChanged("CurrentLatencyInSamples"); } } 
         private StatusBarItem p_ActiveMatrixMixCount;
-        public int ActiveMatrixMixCount { get { return activematrixmixcount; } set { activematrixmixcount = (int)engine.PerformanceData.ActiveMatrixMixCount; NotifyPropertyChanged("ActiveMatrixMixCount"); } }  
+        public int ActiveMatrixMixCount { get { return activematrixmixcount; } set { activematrixmixcount = value; NotifyPropertyChanged("ActiveMatrixMixCount"); } }  
         private StatusBarItem p_AudioCyclesSinceLastQuery;
-        public long AudioCyclesSinceLastQuery { get { return audiocyclessincelastquery; } set { audiocyclessincelastquery = (long)engine.PerformanceData.AudioCyclesSinceLastQuery; NotifyPropertyChanged("AudioCyclesSinceLastQuery"); } }     
+        public long AudioCyclesSinceLastQuery { get { return audiocyclessincelastquery; } set { audiocyclessincelastquery = value; NotifyPropertyChanged("AudioCyclesSinceLastQuery"); } }     
         private StatusBarItem p_TotalCyclesSinceLastQuery;
-        public long TotalCyclesSinceLastQuery { get { return totalcyclessincelastquery; } set { totalcyclessincelastquery = (long)engine.PerformanceData.TotalCyclesSinceLastQuery; NotifyPropertyChanged("TotalCyclesSinceLastQuery"); } } 
+        public long TotalCyclesSinceLastQuery { get { return totalcyclessincelastquery; } set { totalcyclessincelastquery = value; NotifyPropertyChanged("TotalCyclesSinceLastQuery"); } } 
         private StatusBarItem p_MaximumCyclesPerQuantum;
-        public int MaximumCyclesPerQuantum { get { return maximumcyclesperquantum; } set { maximumcyclesperquantum = (int)engine.PerformanceData.MaximumCyclesPerQuantum; NotifyPropertyChanged("MaximumCyclesPerQuantum"); } }
+        public int MaximumCyclesPerQuantum { get { return maximumcyclesperquantum; } set { maximumcyclesperquantum = value; NotifyPropertyChanged("MaximumCyclesPerQuantum"); } }
         private StatusBarItem p_MinimumCyclesPerQuantum;
-        public int MinimumCyclesPerQuantum { get { return minimumcyclesperquantum; } set { minimumcyclesperquantum = (int)engine.PerformanceData.MinimumCyclesPerQuantum; NotifyPropertyChanged("MinimumCyclesPerQuantum"); } } 
+        public int MinimumCyclesPerQuantum { get { return minimumcyclesperquantum; } set { minimumcyclesperquantum = value; NotifyPropertyChanged("MinimumCyclesPerQuantum"); } } 
         private StatusBarItem p_GlitchesSinceEngineStarted; 
-        public int GlitchesSinceEngineStarted { get { return glitchessinceenginestarted; } set { glitchessinceenginestarted = (int)engine.PerformanceData.GlitchesSinceEngineStarted; NotifyPropertyChanged("GlitchesSinceEngineStarted"); } } 
+        public int GlitchesSinceEngineStarted { get { return glitchessinceenginestarted; } set { glitchessinceenginestarted = value; NotifyPropertyChanged("GlitchesSinceEngineStarted"); } } 
         private StatusBarItem p_TotalSourceVoiceCount;
-        public int TotalSourceVoiceCount { get { return totalsourcevoicecount; } set { totalsourcevoicecount = (int)engine.PerformanceData.TotalSourceVoiceCount; NotifyPropertyChanged("TotalSourceVoiceCount"); } } 
+        public int TotalSourceVoiceCount { get { return totalsourcevoicecount; } set { totalsourcevoicecount = value; NotifyPropertyChanged("TotalSourceVoiceCount"); } } 
         private StatusBarItem p_ActiveSubmixVoiceCount;
-        public int ActiveSubmixVoiceCount { get { return activesubmixvoicecount; } set { activesubmixvoicecount = (int)engine.PerformanceData.ActiveSubmixVoiceCount; NotifyPropertyChanged("ActiveSubmixVoiceCount"); } }           
+        public int ActiveSubmixVoiceCount { get { return activesubmixvoicecount; } set { activesubmixvoicecount = value; NotifyPropertyChanged("ActiveSubmixVoiceCount"); } }           
         private StatusBarItem p_ActiveResamplerCount;
-        public int ActiveResamplerCount { get { return activeresamplercount; } set { activeresamplercount = (int)engine.PerformanceData.ActiveResamplerCount; NotifyPropertyChanged("ActiveResamplerCount"); } }  
+        public int ActiveResamplerCount { get { return activeresamplercount; } set { activeresamplercount = value; NotifyPropertyChanged("ActiveResamplerCount"); } }  
         private StatusBarItem p_ActiveXmaSourceVoices; 
-        public int ActiveXmaSourceVoices { get { return activexmasourcevoices; } set { activexmasourcevoices = (int)engine.PerformanceData.ActiveXmaSourceVoices; NotifyPropertyChanged("ActiveXmaSourceVoices"); } } 
+        public int ActiveXmaSourceVoices { get { return activexmasourcevoices; } set { activexmasourcevoices = value; NotifyPropertyChanged("ActiveXmaSourceVoices"); } } 
         private StatusBarItem p_ActiveXmaStreams;
-        public int ActiveXmaStreams { get { return activexmastreams; } set { activexmastreams = (int)engine.PerformanceData.ActiveXmaStreams; NotifyPropertyChanged("ActiveXmaStreams"); } } 
+        public int ActiveXmaStreams { get { return activexmastreams; } set { activexmastreams = value; NotifyPropertyChanged("ActiveXmaStreams"); } } 
      
         /// <summary>
         /// Cached copies of the last figures read. They start at 0 until the first tick that finds
@@ -224,29 +223,29 @@ namespace XAudio2Controls
         {
             try
             {
-                // The engine field is static and shared by every instance, and each constructor
-                // overwrites it. This check runs on every tick, so the instance can lose its
-                // engine after construction.
+                // Each instance polls the engine handed to its constructor.
                 if (engine == null) throw new XAudio2ControlsException("no Xaudio2 Engine");
                 else
                 {
                     // A figure is assigned only when it differs from the cached one. As a result
                     // PropertyChanged, and with it the status text, updates only for figures that
-                    // changed since the last tick.
-                    if (this.ActiveSourceVoiceCount != engine.PerformanceData.ActiveSourceVoiceCount) this.ActiveSourceVoiceCount = engine.PerformanceData.ActiveSourceVoiceCount;
-                    if (this.MemoryUsageInBytes != engine.PerformanceData.MemoryUsageInBytes) this.MemoryUsageInBytes = engine.PerformanceData.MemoryUsageInBytes;
-                    if (this.CurrentLatencyInSamples != engine.PerformanceData.CurrentLatencyInSamples) this.CurrentLatencyInSamples = engine.PerformanceData.CurrentLatencyInSamples;
-                    if (this.ActiveMatrixMixCount != engine.PerformanceData.ActiveMatrixMixCount) this.ActiveMatrixMixCount = engine.PerformanceData.ActiveMatrixMixCount;
-                    if (this.AudioCyclesSinceLastQuery != engine.PerformanceData.AudioCyclesSinceLastQuery) this.AudioCyclesSinceLastQuery = engine.PerformanceData.AudioCyclesSinceLastQuery;
-                    if (this.TotalCyclesSinceLastQuery != engine.PerformanceData.TotalCyclesSinceLastQuery) this.TotalCyclesSinceLastQuery = engine.PerformanceData.TotalCyclesSinceLastQuery;
-                    if (this.MaximumCyclesPerQuantum != engine.PerformanceData.MaximumCyclesPerQuantum) this.MaximumCyclesPerQuantum = engine.PerformanceData.MaximumCyclesPerQuantum;
-                    if (this.MinimumCyclesPerQuantum != engine.PerformanceData.MinimumCyclesPerQuantum) this.MinimumCyclesPerQuantum = engine.PerformanceData.MinimumCyclesPerQuantum;
-                    if (this.GlitchesSinceEngineStarted != engine.PerformanceData.GlitchesSinceEngineStarted) this.GlitchesSinceEngineStarted = engine.PerformanceData.GlitchesSinceEngineStarted;
-                    if (this.TotalSourceVoiceCount != engine.PerformanceData.TotalSourceVoiceCount) this.TotalSourceVoiceCount = engine.PerformanceData.TotalSourceVoiceCount;
-                    if (this.ActiveSubmixVoiceCount != engine.PerformanceData.ActiveSubmixVoiceCount) this.ActiveSubmixVoiceCount = engine.PerformanceData.ActiveSubmixVoiceCount;
-                    if (this.ActiveResamplerCount != engine.PerformanceData.ActiveResamplerCount) this.ActiveResamplerCount = engine.PerformanceData.ActiveResamplerCount;
-                    if (this.ActiveXmaSourceVoices != engine.PerformanceData.ActiveXmaSourceVoices) this.ActiveXmaSourceVoices = engine.PerformanceData.ActiveXmaSourceVoices;
-                    if (this.ActiveXmaStreams != engine.PerformanceData.ActiveXmaStreams) this.ActiveXmaStreams = engine.PerformanceData.ActiveXmaStreams;
+                    // changed since the last tick. Every figure comes from one query, because each
+                    // query restarts the cycles counted since the last one.
+                    PerformanceData data = engine.PerformanceData;
+                    if (this.ActiveSourceVoiceCount != data.ActiveSourceVoiceCount) this.ActiveSourceVoiceCount = data.ActiveSourceVoiceCount;
+                    if (this.MemoryUsageInBytes != data.MemoryUsageInBytes) this.MemoryUsageInBytes = data.MemoryUsageInBytes;
+                    if (this.CurrentLatencyInSamples != data.CurrentLatencyInSamples) this.CurrentLatencyInSamples = data.CurrentLatencyInSamples;
+                    if (this.ActiveMatrixMixCount != data.ActiveMatrixMixCount) this.ActiveMatrixMixCount = data.ActiveMatrixMixCount;
+                    if (this.AudioCyclesSinceLastQuery != data.AudioCyclesSinceLastQuery) this.AudioCyclesSinceLastQuery = data.AudioCyclesSinceLastQuery;
+                    if (this.TotalCyclesSinceLastQuery != data.TotalCyclesSinceLastQuery) this.TotalCyclesSinceLastQuery = data.TotalCyclesSinceLastQuery;
+                    if (this.MaximumCyclesPerQuantum != data.MaximumCyclesPerQuantum) this.MaximumCyclesPerQuantum = data.MaximumCyclesPerQuantum;
+                    if (this.MinimumCyclesPerQuantum != data.MinimumCyclesPerQuantum) this.MinimumCyclesPerQuantum = data.MinimumCyclesPerQuantum;
+                    if (this.GlitchesSinceEngineStarted != data.GlitchesSinceEngineStarted) this.GlitchesSinceEngineStarted = data.GlitchesSinceEngineStarted;
+                    if (this.TotalSourceVoiceCount != data.TotalSourceVoiceCount) this.TotalSourceVoiceCount = data.TotalSourceVoiceCount;
+                    if (this.ActiveSubmixVoiceCount != data.ActiveSubmixVoiceCount) this.ActiveSubmixVoiceCount = data.ActiveSubmixVoiceCount;
+                    if (this.ActiveResamplerCount != data.ActiveResamplerCount) this.ActiveResamplerCount = data.ActiveResamplerCount;
+                    if (this.ActiveXmaSourceVoices != data.ActiveXmaSourceVoices) this.ActiveXmaSourceVoices = data.ActiveXmaSourceVoices;
+                    if (this.ActiveXmaStreams != data.ActiveXmaStreams) this.ActiveXmaStreams = data.ActiveXmaStreams;
                 }
             }
             catch (XAudio2ControlsException ex)
