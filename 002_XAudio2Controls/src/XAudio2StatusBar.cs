@@ -289,6 +289,8 @@ namespace XAudio2Controls
             foreach (StatusBarItem item in GetStatusBarItems())
             {
                 StatusBarItems.Add(item);
+                // Shows the figure at once, so one that never changes is still shown.
+                NotifyPropertyChanged(item.Uid);
             }
         }
 
@@ -297,9 +299,9 @@ namespace XAudio2Controls
             #region StatusBarItems
 
             // DataContext and Tag receive a boxed copy of the figure at creation time and do not
-            // follow later changes. Content is replaced by stats_PropertyChanged on the first
-            // change of the figure. Only the first four items start enabled, matching the four
-            // checked menu items.
+            // follow later changes. Content is replaced by stats_PropertyChanged as soon as the
+            // item is listed, and on each change of the figure. Only the first four items start
+            // enabled, matching the four checked menu items.
             p_ActiveSourceVoiceCount =      new StatusBarItem{  DataContext = ActiveSourceVoiceCount,    Uid = "ActiveSourceVoiceCount",       Tag = ActiveSourceVoiceCount,        Content = this.DataContext,                         IsEnabled = true  };
             p_MemoryUsageInBytes =          new StatusBarItem { DataContext = MemoryUsageInBytes,        Uid = "MemoryUsageInBytes",           Tag = MemoryUsageInBytes,            Content = this.DataContext,                          IsEnabled = true  };
             p_ActiveMatrixMixCount =        new StatusBarItem { DataContext = ActiveMatrixMixCount,      Uid = "ActiveMatrixMixCount",         Tag = ActiveMatrixMixCount,          Content = this.DataContext,                          IsEnabled = true  };
@@ -462,8 +464,7 @@ namespace XAudio2Controls
                     // The text is rebuilt from the cached figure, for example "[
                     // ActiveSourceVoiceCount 3 ]".
                     if (item.IsEnabled) { item.Content = "[ " + item.Uid + " " + GetMyValue(e.PropertyName) + " ]"; }
-                    // A disabled item is blanked only when its figure next changes. A newly
-                    // enabled item likewise shows nothing until its figure next changes.
+                    // A disabled item is blanked.
                     if (!item.IsEnabled) item.Content = null;
                     break;
                 }
@@ -483,9 +484,11 @@ namespace XAudio2Controls
             {
                 if (HeaderItem.Header.ToString() == StatusBarItem.Uid)
                 {
-                    // TickOn is always true, so this is a plain toggle of IsEnabled.
+                    // TickOn is always true, so this is a plain toggle of IsEnabled. The item's
+                    // text then follows at once: its figure, or blank.
                     if (StatusBarItem.IsEnabled == false) StatusBarItem.IsEnabled = true;
                     else if (StatusBarItem.IsEnabled == TickOn) StatusBarItem.IsEnabled = false;
+                    NotifyPropertyChanged(StatusBarItem.Uid);
                 }
             }
         }
