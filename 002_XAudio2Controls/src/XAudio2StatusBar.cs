@@ -110,6 +110,9 @@ namespace XAudio2Controls
             this.PropertyChanged += stats_PropertyChanged;
             Initialize_Field_StatusBarItems();
             startTimer();
+            // The engine is polled only while the bar is in a window.
+            Loaded += (sender, e) => _timer.Start();
+            Unloaded += (sender, e) => _timer.Stop();
         }
         Thread workerThread;
         void StartWorkerThread()
