@@ -10,6 +10,7 @@ using SharpDX.XAudio2;
 using SharpDX.Multimedia;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Reflection;
@@ -1112,8 +1113,8 @@ namespace XAudio2Controls
                 if (PrimarySubmixer != null)
                 {
                     // SetEffectChain replaces the voice's whole effect chain with the descriptors
-                    // passed, here only the grapher.
-                    PrimarySubmixer.SetEffectChain(GrapherED);
+                    // passed, here the added effects followed by the grapher.
+                    PrimarySubmixer.SetEffectChain(FxChain.Concat(new[] { GrapherED }).ToArray());
                 }
                 DrumPatchControl.DynamicSpectrumAnalyzer.RegisterSoundPlayer(Grapher);
                 // Adding the analyzer while another panel still holds it throws
