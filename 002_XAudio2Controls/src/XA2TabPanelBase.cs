@@ -258,9 +258,8 @@ namespace XAudio2Controls
             try
             {
                 if (instance.SelectedItem == null) return;
-                // The comparison is case-sensitive, so "kick.wav" and "kick.Wav" load, while
-                // "kick.WAV" is ignored.
-                if (instance.SelectedItem.ToString().EndsWith(".Wav") || instance.SelectedItem.ToString().EndsWith(".wav"))
+                // The comparison ignores case, so "kick.wav", "kick.Wav" and "kick.WAV" all load.
+                if (instance.SelectedItem.ToString().EndsWith(".wav", StringComparison.OrdinalIgnoreCase))
                 {
                     // SelectedIndex is applied to a freshly fetched file list. This relies on that
                     // list matching the items the ComboBox was filled with, in the same count and
