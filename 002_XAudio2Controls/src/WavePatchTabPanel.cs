@@ -123,11 +123,12 @@ namespace XAudio2Controls
 
         /// <summary>
         /// IsTerminal is set before the host is disposed, so code that checks the flag can stop
-        /// using the engine before it goes away.
+        /// using the engine before it goes away. The panel also stops taking new bars.
         /// </summary>
         public override void Dispose()
         {
             IsTerminal = true;
+            XA2Sequencer.TotalBarsIncreasedEvent -= XA2Sequencer_TotalBarsChangedEvent;
             XA2IOFront.DisposeAHost(SoundEngine);
         }
 
@@ -158,8 +159,8 @@ namespace XAudio2Controls
 
         public WavePatchTabPanel()
         {
-            // The subscription is on a static event and is never removed here, so the sequencer
-            // keeps every constructed panel reachable.
+            // The subscription is on a static event, so the sequencer keeps the panel reachable
+            // until Dispose removes it.
             XA2Sequencer.TotalBarsIncreasedEvent += XA2Sequencer_TotalBarsChangedEvent;
             SoundEngine = XA2IOFront.CreateAHost();
             PrimarySubmixer = SubMixer;
