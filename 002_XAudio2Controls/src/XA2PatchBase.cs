@@ -156,12 +156,14 @@ namespace XAudio2Controls
 
         /// <summary>
         /// The tempo notifier may not exist yet. The exception is only logged, so template
-        /// application still finishes.
+        /// application still finishes. Removing before adding keeps one subscription however
+        /// often the template is applied.
         /// </summary>
         public override void OnApplyTemplate()
         {
             try
             {
+                XA2IOFront.BPMChangeNotifier.PropertyChanged -= BPMChangeNotifier_PropertyChanged;
                 XA2IOFront.BPMChangeNotifier.PropertyChanged += BPMChangeNotifier_PropertyChanged;
             }
             catch (NullReferenceException)
