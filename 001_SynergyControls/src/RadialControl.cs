@@ -636,7 +636,15 @@ namespace SynergyControls
                 
             }
             else
-            { Angle = DesiredTheta; }
+            {
+                Angle = DesiredTheta;
+                // With no spring the mouse-up target is reached at once, so the handler goes now.
+                if (this.State == RotationState.MouseUpAnimatingToSnapAngle)
+                {
+                    System.Windows.Media.CompositionTarget.Rendering -= new EventHandler(this.CompositionTarget_OnRendering);
+                    this.State = RotationState.SnappedToSnapAngle;
+                }
+            }
         }
 
         /// <summary>
