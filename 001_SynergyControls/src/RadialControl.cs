@@ -311,6 +311,20 @@ namespace SynergyControls
             }
         }
 
+        /// <summary>
+        /// A drag whose capture is lost, for example when the window loses focus, ends as a
+        /// mouse-up does. The release above also lands here, after its animation has begun.
+        /// </summary>
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+
+            if (this.State != RotationState.MouseUpAnimatingToSnapAngle)
+            {
+                BeginAnimation(this.SnapTheta, RotationState.MouseUpAnimatingToSnapAngle);
+            }
+        }
+
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
