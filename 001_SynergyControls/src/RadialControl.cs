@@ -533,10 +533,10 @@ namespace SynergyControls
             
             // ok any offlimits to the 0... these cause rollovers.
             if (Math.Abs(x) < offlimits)
-                x = (offlimits)*Math.Sign(x) == 0 ? 1 : Math.Sign(x);
+                x = offlimits * (Math.Sign(x) == 0 ? 1 : Math.Sign(x));
             // Keeps y away from zero so x / y stays finite for Atan.
             if (Math.Abs(y) < offlimits)
-                y = (offlimits) * Math.Sign(y) == 0 ? 1 : Math.Sign(y);
+                y = offlimits * (Math.Sign(y) == 0 ? 1 : Math.Sign(y));
             double radians = Math.Atan(x / y);
             // Atan only covers the upper half-plane, so points below centre are shifted by 180°.
             if (y < 0.0)
