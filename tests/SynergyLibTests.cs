@@ -36,7 +36,7 @@ namespace Tests
         [Fact]
         public void EveryIncludedSampleHasAPlaceholderThatLoads()
         {
-            string source = File.ReadAllText(RepoFile("002_XAudio2Controls/src/XA2TabPanelBase.cs"));
+            string source = File.ReadAllText(RepoFile("XAudio2Controls/src/XA2TabPanelBase.cs"));
             string list = Regex.Match(source, @"resourceStrings = \{(.*?)\};", RegexOptions.Singleline).Groups[1].Value;
             MatchCollection names = Regex.Matches(list, "\"([^\"]+)\"");
             Assert.Equal(18, names.Count);
