@@ -226,31 +226,27 @@ namespace XAudio2Controls
             }
             // Highlights the bar being played without moving CurrentBarIndex.
             AnyBar_Click(BarRepresenters[CurrentBarIndex] as Bar, new EventArgs(), false);
-            foreach (ObservableCollection<RhythmButtonBar> rbarr in MasterBarCollection)
+            foreach (ObservableCollection<RhythmButtonBar> rbrr in MasterBarCollection)
             {
-                ObservableCollection<RhythmButtonBar> rbrr = rbarr;
+                // The index is checked against the display bar count before this patch's bar
+                // list is indexed.
+                if (XA2IOFront.IsRunning && rbrr != null && CurrentBarIndex >= 0 && CurrentBarIndex < BarRepresenters.Count && !(rbrr[CurrentBarIndex].Owner as XA2TabPanelBase).IsTerminal)
                 {
-
-                    // The index is checked against the display bar count before this patch's bar
-                    // list is indexed.
-                    if (XA2IOFront.IsRunning && rbrr != null && CurrentBarIndex >= 0 && CurrentBarIndex < BarRepresenters.Count && !(rbrr[CurrentBarIndex].Owner as XA2TabPanelBase).IsTerminal)
+                    for (int i = 0; i < rbrr[CurrentBarIndex].Pattern.Length; i++)
                     {
-                        for (int i = 0; i < rbrr[CurrentBarIndex].Pattern.Length; i++)
+                        // Only patterns whose owner is the patch at the same position are
+                        // scheduled. Step i sounds i/4 clock units after now, so 16 steps span
+                        // 0 to 3.75.
+                        if (rbrr[CurrentBarIndex].Pattern[i] == 1 &&
+                            rbrr[CurrentBarIndex].Owner == ClientControls[MasterBarCollection.IndexOf(rbrr)])
                         {
-                            // Only patterns whose owner is the patch at the same position are
-                            // scheduled. Step i sounds i/4 clock units after now, so 16 steps span
-                            // 0 to 3.75.
-                            if (rbrr[CurrentBarIndex].Pattern[i] == 1 &&
-                                rbrr[CurrentBarIndex].Owner == ClientControls[MasterBarCollection.IndexOf(rbrr)])
-                            {
-                                if (!XA2IOFront.IsReceiving) return;
-                                Clock.Instance.Schedule(new DrumMessage((DrumPatchHost)ClientControls[MasterBarCollection.IndexOf(rbrr)].SoundEngine,
-                                    (Channel)9, ClientControls[MasterBarCollection.IndexOf(rbrr)].SoundEngine.UNIT, Clock.Instance.Time + (i / 4f)));
-                            }
+                            if (!XA2IOFront.IsReceiving) return;
+                            Clock.Instance.Schedule(new DrumMessage((DrumPatchHost)ClientControls[MasterBarCollection.IndexOf(rbrr)].SoundEngine,
+                                Channel.CH_09, ClientControls[MasterBarCollection.IndexOf(rbrr)].SoundEngine.UNIT, Clock.Instance.Time + (i / 4f)));
                         }
                     }
-                    else return;
                 }
+                else return;
             }
             SubmitCallbackToClock(BarRepresenters.Count);
         }
@@ -358,8 +354,7 @@ namespace XAudio2Controls
             else
             {
                 //Start the song! This is what initially starts the patterns, after hitting engine start.
-                BarSubmitDelegate start = new BarSubmitDelegate(instance.SubmitNextBarToClock);
-                start.Invoke();
+                instance.SubmitNextBarToClock();
             }
         }
 
