@@ -101,7 +101,7 @@ namespace SynergyControls
         }
 
         public static readonly DependencyProperty AngleProperty = DependencyProperty.Register("Angle", typeof(double), typeof(RadialControl),
-                                                                                new FrameworkPropertyMetadata((Double)0.0,
+                                                                                new FrameworkPropertyMetadata(0.0,
                                                                                     new PropertyChangedCallback(ThetaChanged),
                                                                                     new CoerceValueCallback(CoerceTheta)));
         [Category("Common")]
@@ -210,7 +210,7 @@ namespace SynergyControls
             set { SetValue(SnapSpringStrengthProperty, value); }
         }
 
-        public static readonly DependencyProperty SnapToSnapAngleProperty = DependencyProperty.Register("SnapToSnapAngle", typeof(bool), typeof(RadialControl), new FrameworkPropertyMetadata((bool)true));
+        public static readonly DependencyProperty SnapToSnapAngleProperty = DependencyProperty.Register("SnapToSnapAngle", typeof(bool), typeof(RadialControl), new FrameworkPropertyMetadata(true));
         [Category("Common")]
         public bool SnapToSnapAngle
         {
@@ -333,10 +333,6 @@ namespace SynergyControls
             {
                 double storeOriginalTheta = SnapTheta;
 
-                Point point = e.GetPosition(this);
-                double x = point.X - this.ActualWidth / 2;
-                double y = this.ActualHeight / 2 - point.Y;
-
                 // Remainder example with SnapAngle 30: a pointer at 47° has remainder 17, which is
                 // more than 15, so it snaps to 60 with remainder -13. A pointer at 350° rounds to
                 // 360, which wraps to 0, with remainder -10.
@@ -419,8 +415,7 @@ namespace SynergyControls
                 new GradientStop(GradientDarkColor, 1.0),
             });
 
-            var diall = GetTemplateChild("DIAL") as Ellipse;
-            diall.Fill = RadialGradientBrush;
+            (GetTemplateChild("DIAL") as Ellipse).Fill = RadialGradientBrush;
         }
 
         private RadialGradientBrush RadialGradientBrush
@@ -541,10 +536,10 @@ namespace SynergyControls
             // Atan only covers the upper half-plane, so points below centre are shifted by 180°.
             if (y < 0.0)
                 radians += Math.PI;
-            var test = radians * 180.0 / Math.PI;
-            if (test < 0)
-                test += 360;
-            return test;
+            var degrees = radians * 180.0 / Math.PI;
+            if (degrees < 0)
+                degrees += 360;
+            return degrees;
         }
 
         /// <summary>
@@ -612,11 +607,6 @@ namespace SynergyControls
             if (this.RotationIsAnimated && this.SnapToSnapAngle && (this.State == RotationState.AnimatingToSnapAngle || this.State == RotationState.AnimatingToPointer || this.State == RotationState.MouseUpAnimatingToSnapAngle))
             {
                 double angleDeltaFromDesired = Trig.CalculateDelta(this.Angle, this.DesiredTheta);
-
-                double causeSphereCanDisappearWtf = 0.0f;
-
-                if (angleDeltaFromDesired != 0.0f)
-                { causeSphereCanDisappearWtf = angleDeltaFromDesired / Math.Abs(angleDeltaFromDesired); }
 
                 // Animating states come only from BeginAnimation, which always creates this
                 // stopwatch.
