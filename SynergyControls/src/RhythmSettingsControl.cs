@@ -110,14 +110,12 @@ namespace SynergyControls
         private void denominator_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The items are enum values, so the cast takes the selected member's number.
-            int val = ((int)denominator.SelectedValue);
-            this.EqualsOneBeat = val;
+            this.EqualsOneBeat = (int)denominator.SelectedValue;
         }
 
         private void numerator_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int val = ((int)numerator.SelectedValue);
-            this.BeatsPerMeasure = val;
+            this.BeatsPerMeasure = (int)numerator.SelectedValue;
         }
         #endregion Event Handlers
     }
