@@ -92,8 +92,7 @@ namespace XAudio2Controls
 		{
 			get
 			{
-				var val = (this.DialAngle3 / 360) * this.MaxOscillatorRateInHz;
-				return val;
+				return (this.DialAngle3 / 360) * this.MaxOscillatorRateInHz;
 			}
 		}
 

@@ -76,8 +76,7 @@ namespace XAudio2Controls
             get
             {
                 // 360° gives 5 Hz; 72° gives 1 Hz.
-                float rate = (DialAngle3/360)*MaxOscillatorRateInHz;
-                return rate;
+                return (DialAngle3/360)*MaxOscillatorRateInHz;
             }
              }
 

@@ -50,7 +50,7 @@ namespace XAudio2Controls
         {
             // Scaled by the submix voice's input sample rate, which is read on each access. At
             // 48000 Hz, 90° gives 12000. Abs keeps negative angles positive.
-            get { return (float)(System.Math.Abs(DialAngle3/360) * Submixer.VoiceDetails.InputSampleRate); }
+            get { return System.Math.Abs(DialAngle3/360) * Submixer.VoiceDetails.InputSampleRate; }
         }
 
         public ShelvingPeakFilter spFilter { get; set; }
