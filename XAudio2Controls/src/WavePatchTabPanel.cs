@@ -32,7 +32,7 @@ namespace XAudio2Controls
           new UIPropertyMetadata(ScheduledXAudio2.Channel.CH_00, OnChannelChanged, OnCoerceChannel));
 
         [Category("Common")]
-        public ScheduledXAudio2.Channel channel
+        public ScheduledXAudio2.Channel Channel
         {
             get
             {
@@ -44,7 +44,7 @@ namespace XAudio2Controls
             }
         }
 
-        public ScheduledXAudio2.Channel ChannelGetter { get { return channel; } }
+        public ScheduledXAudio2.Channel ChannelGetter { get { return Channel; } }
         /// <summary>
         /// Null until a sound engine is attached, so callers must check before routing effects to
         /// it.
@@ -62,16 +62,16 @@ namespace XAudio2Controls
         /// </summary>
         private static object OnCoerceChannel(DependencyObject o, object value)
         {
-            WavePatchTabPanel nap = o as WavePatchTabPanel;
-            if (nap != null) return nap.OnCoerceChannel((ScheduledXAudio2.Channel)value);
+            WavePatchTabPanel panel = o as WavePatchTabPanel;
+            if (panel != null) return panel.OnCoerceChannel((ScheduledXAudio2.Channel)value);
             else return value;
         }
 
         private static void OnChannelChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            WavePatchTabPanel nap = o as WavePatchTabPanel;
-            if (nap != null)
-                nap.OnChannelChanged((ScheduledXAudio2.Channel)e.OldValue, (ScheduledXAudio2.Channel)e.NewValue);
+            WavePatchTabPanel panel = o as WavePatchTabPanel;
+            if (panel != null)
+                panel.OnChannelChanged((ScheduledXAudio2.Channel)e.OldValue, (ScheduledXAudio2.Channel)e.NewValue);
         }
 
         protected virtual ScheduledXAudio2.Channel OnCoerceChannel(ScheduledXAudio2.Channel value)
