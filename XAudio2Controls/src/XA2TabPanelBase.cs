@@ -231,8 +231,6 @@ namespace XAudio2Controls
         /// <param name="instance"></param>
         private void PatchFromStreamComboBoxChanged(ComboBox instance)
         {
-            string file = instance.SelectedItem as string;
-
             // SelectedItem is null when the items are cleared or replaced, for example while the
             // patch source switches.
             if (instance.SelectedItem != null)
@@ -1506,7 +1504,6 @@ namespace XAudio2Controls
             if (ComboBoxSelectFx != null && ComboBoxSelectFx.SelectedValue != null)
             {
                 Object selection = ComboBoxSelectFx.SelectedValue;
-                Type type = selection.GetType();
 
                 // While FxChain is null, a click does nothing.
                 if (FxChain != null)
